@@ -1169,11 +1169,11 @@ namespace ImageTouch
                     var old = TimeSpan.Zero;
                     if (Properties.Settings.Default.MovieList.Search(elm.Path, ref old, vMark))
                     {
-                        // With the Resumption style the stored point is not applied here; Clean
-                        // resumes without asking, and the other styles ask first.
-                        if ((TimeSpan.Zero == span) && (PlayStyle.Resumption != App.Playback))
+                        // With the Top style (/top) the stored point is not applied here; Check
+                        // (/chk) resumes without asking, and Normal asks first.
+                        if ((TimeSpan.Zero == span) && (PlayStyle.Top != App.Playback))
                         {
-                            if ((PlayStyle.Clean == App.Playback) ||
+                            if ((PlayStyle.Check == App.Playback) ||
                                 (MessageBoxResult.Yes == MsgBox.Show(this, Properties.Resources.M_Play, Title,
                                     MessageBoxButton.YesNo, MessageBoxImage.Question)))
                                 span = old;

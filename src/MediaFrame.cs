@@ -614,7 +614,7 @@ namespace ImageTouch {
         /// <summary>
         /// アニメーション処理
         /// </summary>
-        public void AnimateToPosition(bool open, int animationDuration, int delay) {
+        public void AnimateToPosition(bool open, int animationDuration = 700, int delay = 50) {
             if (_scale == null || _offset == null)
                 return;
 

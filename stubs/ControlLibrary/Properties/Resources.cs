@@ -1,0 +1,17 @@
+using System.Resources;
+
+namespace ControlLibrary.Properties;
+
+/// <summary>
+/// The library's own texts (Resources.resx, Resources.ja.resx), in the thread's UI culture.
+/// </summary>
+public static class Resources
+{
+    private static ResourceManager? resourceMan;
+
+    public static ResourceManager ResourceManager =>
+        resourceMan ??= new ResourceManager("ControlLibrary.Properties.Resources", typeof(Resources).Assembly);
+
+    /// <summary>Effects cannot be rendered here.</summary>
+    public static string W_ResEmpty => ResourceManager.GetString(nameof(W_ResEmpty)) ?? string.Empty;
+}
