@@ -1857,6 +1857,7 @@ namespace ImageTouch
             {
                 var media = new MediaFrame(strName); //プレイヤーのインスタンス生成
                 media.EventMedia += event_Media;
+                media.MouseRightButtonUp += video_MouseRightButtonUp;
                 media.DispMargin = DispMargin[no % DispMargin.Length];
                 if (media.isVideo)
                 {
