@@ -14,4 +14,10 @@ public static class Resources
 
     /// <summary>Effects cannot be rendered here.</summary>
     public static string W_ResEmpty => ResourceManager.GetString(nameof(W_ResEmpty)) ?? string.Empty;
+
+    /// <summary>The recent-files menu's item that opens the file dialog.</summary>
+    public static string M_OpenFile => ResourceManager.GetString(nameof(M_OpenFile)) ?? string.Empty;
+
+    /// <summary>Recent files that are gone were dropped.</summary>
+    public static string M_MruGone => ResourceManager.GetString(nameof(M_MruGone)) ?? string.Empty;
 }
