@@ -1,8 +1,56 @@
+using System.Reflection;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace ControlLibrary;
 
+/// <summary>
+/// A slider whose tooltip text comes from a method of its window, named by TipValue, and
+/// stays open beside the thumb while it is dragged.
+/// </summary>
 public class UserSlider : Slider
 {
+    private readonly ToolTip _tip = new() { Placement = PlacementMode.Top };
+
+    /// <summary>The name of the window's method (no parameters, returns string) that gives the tip.</summary>
     public string TipValue { get; set; } = string.Empty;
+
+    public UserSlider()
+    {
+        ToolTip = _tip;
+    }
+
+    private string? TipText()
+    {
+        if (string.IsNullOrEmpty(TipValue) || Window.GetWindow(this) is not Window window) return null;
+        var method = window.GetType().GetMethod(TipValue, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, [], null);
+        return method?.Invoke(window, null) as string;
+    }
+
+    protected override void OnValueChanged(double oldValue, double newValue)
+    {
+        base.OnValueChanged(oldValue, newValue);
+        if (TipText() is string text) _tip.Content = text;
+    }
+
+    protected override void OnToolTipOpening(ToolTipEventArgs e)
+    {
+        base.OnToolTipOpening(e);
+        if (TipText() is string text) _tip.Content = text;
+    }
+
+    protected override void OnThumbDragStarted(DragStartedEventArgs e)
+    {
+        base.OnThumbDragStarted(e);
+        if (TipText() is string text) _tip.Content = text;
+        _tip.PlacementTarget = this;
+        _tip.IsOpen = !string.IsNullOrEmpty(TipValue);
+    }
+
+    protected override void OnThumbDragCompleted(DragCompletedEventArgs e)
+    {
+        base.OnThumbDragCompleted(e);
+        _tip.IsOpen = false;
+    }
 }

@@ -20,4 +20,13 @@ public static class Resources
 
     /// <summary>Recent files that are gone were dropped.</summary>
     public static string M_MruGone => ResourceManager.GetString(nameof(M_MruGone)) ?? string.Empty;
+
+    /// <summary>The video has no favourite scene yet.</summary>
+    public static string M_NoFavorite => ResourceManager.GetString(nameof(M_NoFavorite)) ?? string.Empty;
+
+    /// <summary>The video's scenes are still being made.</summary>
+    public static string M_NotReady => ResourceManager.GetString(nameof(M_NotReady)) ?? string.Empty;
+
+    /// <summary>The favourites are full ({0}: how many).</summary>
+    public static string M_FavoriteFull => ResourceManager.GetString(nameof(M_FavoriteFull)) ?? string.Empty;
 }
