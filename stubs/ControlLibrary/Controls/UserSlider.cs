@@ -6,8 +6,8 @@ using System.Windows.Controls.Primitives;
 namespace ControlLibrary;
 
 /// <summary>
-/// A slider whose tooltip text comes from a method of its window, named by TipValue, and
-/// stays open beside the thumb while it is dragged.
+/// A slider whose tooltip text comes from a method of its window, named by TipValue; while
+/// the thumb is dragged the tip stays open above it and follows the value.
 /// </summary>
 public class UserSlider : Slider
 {
@@ -15,11 +15,6 @@ public class UserSlider : Slider
 
     /// <summary>The name of the window's method (no parameters, returns string) that gives the tip.</summary>
     public string TipValue { get; set; } = string.Empty;
-
-    public UserSlider()
-    {
-        ToolTip = _tip;
-    }
 
     private string? TipText()
     {
@@ -31,21 +26,18 @@ public class UserSlider : Slider
     protected override void OnValueChanged(double oldValue, double newValue)
     {
         base.OnValueChanged(oldValue, newValue);
-        if (TipText() is string text) _tip.Content = text;
-    }
-
-    protected override void OnToolTipOpening(ToolTipEventArgs e)
-    {
-        base.OnToolTipOpening(e);
-        if (TipText() is string text) _tip.Content = text;
+        if (TipText() is not string text) return;
+        ToolTip = text;
+        _tip.Content = text;
     }
 
     protected override void OnThumbDragStarted(DragStartedEventArgs e)
     {
         base.OnThumbDragStarted(e);
-        if (TipText() is string text) _tip.Content = text;
+        if (TipText() is not string text) return;
+        _tip.Content = text;
         _tip.PlacementTarget = this;
-        _tip.IsOpen = !string.IsNullOrEmpty(TipValue);
+        _tip.IsOpen = true;
     }
 
     protected override void OnThumbDragCompleted(DragCompletedEventArgs e)
