@@ -134,7 +134,7 @@ public static partial class Libs
     /// <summary>The bounds of the monitor the window is on, in pixels.</summary>
     public static Rect GetScreen(IntPtr hwnd)
     {
-        var rect = NativeMethods.MonitorRect(hwnd);
+        var rect = NativeMethods.MonitorInfo(NativeMethods.MonitorOf(hwnd)).rcMonitor;
         return new Rect(rect.left, rect.top, rect.right - rect.left, rect.bottom - rect.top);
     }
 
@@ -170,7 +170,7 @@ public static partial class Libs
     public static void CreateShortCut(ShortData data, StoreData? store)
     {
         if (store == null)
-            SaveLink(data.linkFile, Environment.ProcessPath ?? string.Empty, data.argment.Trim(), data.description, Environment.ProcessPath ?? string.Empty, data.iconNo, 1);
+            SaveProgramLink(data.linkFile, data);
         else
             SaveLink(data.linkFile, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "explorer.exe"),
                 "\"" + store.protocol + Uri.EscapeDataString(data.argment.Trim()) + "?" + Uri.EscapeDataString(store.files) + "\"",
@@ -191,7 +191,7 @@ public static partial class Libs
             if (!string.IsNullOrEmpty(data.batchFile)) File.Delete(data.batchFile);
         }
         else if (store == null)
-            SaveLink(link, Environment.ProcessPath ?? string.Empty, data.argment.Trim(), data.description, Environment.ProcessPath ?? string.Empty, data.iconNo, 1);
+            SaveProgramLink(link, data);
         else
         {
             File.WriteAllText(data.batchFile, string.Format(CultureInfo.InvariantCulture, store.cmd,
@@ -242,6 +242,13 @@ public static partial class Libs
         void SetRelativePath([MarshalAs(UnmanagedType.LPWStr)] string path, int reserved);
         void Resolve(IntPtr hwnd, int flags);
         void SetPath([MarshalAs(UnmanagedType.LPWStr)] string file);
+    }
+
+    /// <summary>A link to this program with the data's switches and icon.</summary>
+    private static void SaveProgramLink(string linkFile, ShortData data)
+    {
+        var program = Environment.ProcessPath ?? string.Empty;
+        SaveLink(linkFile, program, data.argment.Trim(), data.description, program, data.iconNo, 1);
     }
 
     private static void SaveLink(string linkFile, string target, string arguments, string description, string icon, int iconNo, int showCmd)

@@ -133,11 +133,17 @@ internal static class NativeMethods
     [DllImport("dwmapi.dll")]
     public static extern int DwmSetWindowAttribute(IntPtr hwnd, int attribute, ref int value, int size);
 
-    /// <summary>The bounds of the monitor nearest to the window, in pixels.</summary>
-    public static RECT MonitorRect(IntPtr hwnd)
+    /// <summary>A monitor's bounds (pixels) and device name; empty when Windows does not know it.</summary>
+    public static MONITORINFOEX MonitorInfo(IntPtr hMonitor)
     {
-        var info = new MONITORINFOEX { cbSize = Marshal.SizeOf<MONITORINFOEX>() };
-        GetMonitorInfo(MonitorFromWindow(hwnd, 2 /* MONITOR_DEFAULTTONEAREST */), ref info);
-        return info.rcMonitor;
+        var info = new MONITORINFOEX { cbSize = Marshal.SizeOf<MONITORINFOEX>(), szDevice = string.Empty };
+        GetMonitorInfo(hMonitor, ref info);
+        return info;
+    }
+
+    /// <summary>The monitor nearest to the window.</summary>
+    public static IntPtr MonitorOf(IntPtr hwnd)
+    {
+        return MonitorFromWindow(hwnd, 2 /* MONITOR_DEFAULTTONEAREST */);
     }
 }

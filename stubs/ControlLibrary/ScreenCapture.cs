@@ -30,8 +30,8 @@ public class ScreenCapture
         var monitors = new List<NativeMethods.MONITORINFOEX>();
         NativeMethods.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, (IntPtr hMonitor, IntPtr hdc, ref NativeMethods.RECT rect, IntPtr data) =>
         {
-            var info = new NativeMethods.MONITORINFOEX { cbSize = System.Runtime.InteropServices.Marshal.SizeOf<NativeMethods.MONITORINFOEX>() };
-            if (NativeMethods.GetMonitorInfo(hMonitor, ref info)) monitors.Add(info);
+            var info = NativeMethods.MonitorInfo(hMonitor);
+            if (!string.IsNullOrEmpty(info.szDevice)) monitors.Add(info);
             return true;
         }, IntPtr.Zero);
 
@@ -50,8 +50,8 @@ public class ScreenCapture
     public bool Search(nint hwnd, out string file, bool capture)
     {
         file = string.Empty;
-        var info = new NativeMethods.MONITORINFOEX { cbSize = System.Runtime.InteropServices.Marshal.SizeOf<NativeMethods.MONITORINFOEX>() };
-        if (!NativeMethods.GetMonitorInfo(NativeMethods.MonitorFromWindow(hwnd, 2 /* MONITOR_DEFAULTTONEAREST */), ref info)) return false;
+        var info = NativeMethods.MonitorInfo(NativeMethods.MonitorOf(hwnd));
+        if (string.IsNullOrEmpty(info.szDevice)) return false;
         if (capture)
         {
             var path = Path.Combine(_workPath, $"Screen{_screens.Count}.png");
