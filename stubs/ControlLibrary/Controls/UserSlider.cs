@@ -1,3 +1,4 @@
+// Written in place of the missing ControlLibrary library (stubs/ControlLibrary, see README.md).
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,3 +1,4 @@
+// Written in place of the missing FileThumbnail library (stubs/ControlLibrary, see README.md).
 using System;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
