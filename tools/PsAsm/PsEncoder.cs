@@ -199,8 +199,8 @@ public static class PsEncoder
     private static void Check(string name, Op op, Operand dst, Operand[] sources, uint modifier,
         uint[] written, Dictionary<int, uint> texcoords, HashSet<int> samplers, Dictionary<int, float[]> defined)
     {
-        if (dst.Type == ColorOut && (name != "mov" || dst.Mask != 0xF || dst.Number != 0 || modifier != 0))
-            throw new FormatException("oC0 is written whole by a plain mov");
+        if (dst.Type == ColorOut && (name != "mov" || dst.Mask != 0xF || dst.Number != 0 || modifier != 0 || sources[0].Swizzle != 0xE4 || sources[0].Negate))
+            throw new FormatException("oC0 is written whole by a plain mov of a plain register");
         if (dst.Type != Temp && dst.Type != ColorOut) throw new FormatException("only r and oC0 registers are written");
 
         if (op.IsTexture)
@@ -227,6 +227,8 @@ public static class PsEncoder
         }
         if ((name is "rcp" or "rsq" or "sincos") && !IsReplicate(sources[0].Swizzle))
             throw new FormatException($"{name} reads one component (.x, .y, .z or .w)");
+        if ((name is "rcp" or "rsq") && dst.Mask is not (1 or 2 or 4 or 8))
+            throw new FormatException($"{name} writes one component");
         if (name == "dp2add" && !IsReplicate(sources[2].Swizzle))
             throw new FormatException("dp2add adds one component (.x, .y, .z or .w)");
 
