@@ -27,7 +27,7 @@ public class CurrentApp
         if (createdNew)
         {
             _mutex = mutex;
-            _owner = MemoryMappedFile.CreateNew(key + ".Owner", sizeof(int));
+            _owner = MemoryMappedFile.CreateOrOpen(key + ".Owner", sizeof(int));
             using var view = _owner.CreateViewAccessor();
             view.Write(0, Environment.ProcessId);
             return true;
