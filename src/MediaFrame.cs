@@ -509,6 +509,7 @@ namespace ImageTouch {
                 return;
 
             _bMouseCapture = true;
+            CaptureMouse();
             var frame = VisualParent as UIElement;
             // The press point is kept in parent coordinates, because MouseMove compares against it
             // to get the drag delta.
@@ -609,6 +610,7 @@ namespace ImageTouch {
             if (!_bMouseCapture)
                 return;
             _bMouseCapture = false;
+            ReleaseMouseCapture();
         }
 
         /// <summary>
