@@ -30,14 +30,15 @@ namespace ImageTouch
         public static readonly DependencyProperty MagnifierProperty = DependencyProperty.Register("Magnifier", typeof(double), typeof(MyEffect), new UIPropertyMetadata(0.7, PixelShaderConstantCallback(0)));
         public static readonly DependencyProperty OffsetProperty = DependencyProperty.Register("Offset", typeof(double), typeof(MyEffect), new UIPropertyMetadata(0.1, PixelShaderConstantCallback(1)));
 
-        public MyEffect(string name)
+        /// <param name="parameters">the properties the shader reads; their defaults are pushed last</param>
+        public MyEffect(string name, params DependencyProperty[] parameters)
         {
             PixelShader shader = new PixelShader();
             shader.UriSource = new Uri(name, UriKind.RelativeOrAbsolute);
             PixelShader = shader;
             // Pushes every default into the shader at once. The registers are written in this
-            // order, so when properties share a register the last one listed wins: Magnifier (0.7)
-            // in c0 and Offset (0.1) in c1.
+            // order, so when properties share a register the last one written wins: Magnifier (0.7)
+            // in c0 and Offset (0.1) in c1, unless the shader's own parameters are given.
             UpdateShaderValue(InputProperty);
             UpdateShaderValue(ThresholdProperty);
             UpdateShaderValue(RedProperty);
@@ -51,6 +52,8 @@ namespace ImageTouch
             UpdateShaderValue(HeightProperty);
             UpdateShaderValue(MagnifierProperty);
             UpdateShaderValue(OffsetProperty);
+            foreach (var parameter in parameters)
+                UpdateShaderValue(parameter);
         }
 
         public Brush Input
