@@ -957,17 +957,20 @@ namespace ImageTouch
         /// <summary>
         /// 表示中の画像を削除
         /// </summary>
-        private void DestroyFrame()
+        private void DestroyFrame(MediaFrame elm)
         {
-            var media = _vFrame.Find(f => f == _Active);
+            var media = _vFrame.Find(f => f == elm);
             if (media != null)
             {
                 // RemoveFrame is called before the list removal; the next line then activates the
                 // first remaining frame, if there is one.
-                RemoveFrame(_Active!);
+                RemoveFrame(media);
                 _vFrame.Remove(media);
-                _Active = null;
-                thumbList.Active(null);
+                if (media == _Active)
+                {
+                    _Active = null;
+                    thumbList.Active(null);
+                }
             }
             foreach (var media2 in _vFrame) { media2.ActiveFrame(); break; }
             closeMedia.IsEnabled = sortMedia.IsEnabled = saveFrame.IsEnabled = (0 < _vFrame.Count);
@@ -1229,9 +1232,7 @@ namespace ImageTouch
                 {
                     var path = elm.Path;
                     var position = elm.Position;
-                    // Uses the active frame's type, not elm's. The two match only when the
-                    // destroyed frame is the active one.
-                    if (isMusic)    //〔再生位置、サムネイル〕更新
+                    if (elm.isMusic)    //〔再生位置、サムネイル〕更新
                     {
                         Properties.Settings.Default.MovieList.Rep(path, position, null);
                     }
@@ -1246,7 +1247,7 @@ namespace ImageTouch
                         await Properties.Settings.Default.MRUManage.ImageUpdate(path, true);
                     }
                 }
-                DestroyFrame();
+                DestroyFrame(elm);
                 SaverDeterrent(false);
             }
             //Ended or Failed
@@ -1280,7 +1281,7 @@ namespace ImageTouch
                 // A file that fails to play is dropped from the recent list.
                 Properties.Settings.Default.MRUManage.Remove(elm.Path);
                 Properties.Settings.Default.MRUManage.Update("");
-                DestroyFrame();
+                DestroyFrame(elm);
                 SaverDeterrent(false);
             }
         }
