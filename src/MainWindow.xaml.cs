@@ -675,7 +675,7 @@ namespace ImageTouch
                 if (App.GetScreen(Handle, out var strPath) == false) return false; //この中でEXCEPTION
 
                 var bitmap = new BitmapImage();
-                var stream = File.OpenRead(strPath);
+                using var stream = File.OpenRead(strPath);
                 bitmap.BeginInit();
                 // OnLoad copies the pixels now, so the stream can be closed straight after EndInit
                 // without locking the file.
