@@ -236,11 +236,11 @@ namespace ImageTouch
                 // Cycling needs at least two frames; with one frame there is nothing to switch to.
                 if (_vFrame.Count < 2) return; //切り替える画像が２以下
 
-                var num = _vFrame.FindIndex(n => n == _Active);
-                if (num < 0) return;
+                var index = _vFrame.FindIndex(n => n == _Active);
+                if (index < 0) return;
 
                 // Wraps from the last frame back to the first.
-                var next = _vFrame[num + 1 < _vFrame.Count ? num + 1 : 0];
+                var next = _vFrame[index + 1 < _vFrame.Count ? index + 1 : 0];
                 next.ActiveFrame();
             }
             else if (thumbButton.Description == DescripTips[1])     //並べる
@@ -443,15 +443,15 @@ namespace ImageTouch
                         // Temporary file names come from UTC ticks in 16 hex digits, so names made
                         // inside one clock tick can collide and the copy overwrites an earlier
                         // one.
-                        var strTmpB = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
-                        var strTmpA = Path.Combine(App.WorkPath, FileThumbnail.ThumbnailImage.NameConvert(data.strPath) + ".png");
-                        if (File.Exists(strTmpA) && File.Exists(data.strPath))
+                        var strTmp = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
+                        var strScene = Path.Combine(App.WorkPath, FileThumbnail.ThumbnailImage.NameConvert(data.strPath) + ".png");
+                        if (File.Exists(strScene) && File.Exists(data.strPath))
                         {
-                            File.Copy(strTmpA, strTmpB, true);
+                            File.Copy(strScene, strTmp, true);
                             // Each record has the form Image:...>File:...>Pos:...> followed by a
                             // newline; the stored position is in ticks and is converted to a
                             // TimeSpan for the text.
-                            strSend.Append($"Image:{strTmpB}>File:{data.strPath}>Pos:{new TimeSpan(data.Position)}>\n");
+                            strSend.Append($"Image:{strTmp}>File:{data.strPath}>Pos:{new TimeSpan(data.Position)}>\n");
                         }
                     }
                 }
@@ -459,30 +459,30 @@ namespace ImageTouch
                 {
                     if (media.isMusic)
                     {
-                        var strTmpB = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
-                        var strTmpA = Path.Combine(App.WorkPath, FileThumbnail.ThumbnailImage.NameConvert(media.Path) + ".png");
-                        if (File.Exists(strTmpA)) File.Copy(strTmpA, strTmpB, true);
+                        var strTmp = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
+                        var strScene = Path.Combine(App.WorkPath, FileThumbnail.ThumbnailImage.NameConvert(media.Path) + ".png");
+                        if (File.Exists(strScene)) File.Copy(strScene, strTmp, true);
                         else
                         {
                             // Music with no cached scene image is given the built-in music picture
                             // instead, so the record always has an image.
                             var bi = new BitmapImage(new Uri("pack://application:,,,/images/music.png"));
-                            using (var fileStream = new FileStream(strTmpB, FileMode.Create))
+                            using (var fileStream = new FileStream(strTmp, FileMode.Create))
                             {
                                 var encoder = new PngBitmapEncoder();
                                 encoder.Frames.Add(BitmapFrame.Create(bi));
                                 encoder.Save(fileStream);
                             }
                         }
-                        strSend.Append($"Image:{strTmpB}>File:{media.Path}>Pos:{media.Position}>\n");
+                        strSend.Append($"Image:{strTmp}>File:{media.Path}>Pos:{media.Position}>\n");
                     }
                     else if (media.Thumb.isThumb)
                     {
                         foreach (var data in media.Thumb.vThumb1)
                         {
-                            var strTmpB = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
-                            FileThumbnail.ThumbnailImage.SceneToFile(strTmpB, data.Image);
-                            strSend.Append($"Image:{strTmpB}>File:{media.Path}>Pos:{data.time}>\n");
+                            var strTmp = Path.Combine(App.WorkPath, $"{DateTime.Now.ToUniversalTime().Ticks:x16}.png");
+                            FileThumbnail.ThumbnailImage.SceneToFile(strTmp, data.Image);
+                            strSend.Append($"Image:{strTmp}>File:{media.Path}>Pos:{data.time}>\n");
                         }
                     }
                 }
@@ -859,13 +859,13 @@ namespace ImageTouch
 
         private void sort_Clicked(object? sender, RoutedEventArgs? e)
         {
-            var num = _vFrame.Count;
-            if (num == 0) return;
+            var frameCount = _vFrame.Count;
+            if (frameCount == 0) return;
             //--フレームを均等に並べる
             int countX = 1, countY = 1;
             // Picks a grid: countX is rows and countY columns. Seven frames give a 3x3 grid, ten
             // give 3 rows by 4 columns, and up to 100 frames are covered.
-            switch (num)
+            switch (frameCount)
             {
                 case 1: countX = countY = 1; break;
                 case 2: countX = 1; countY = 2; break;
@@ -876,10 +876,10 @@ namespace ImageTouch
                 default:
                     for (int i = 3; i <= 10; i++)
                     {
-                        if (num <= i * i)
+                        if (frameCount <= i * i)
                         {
                             countY = i;
-                            countX = num <= i * (i - 1) ? i - 1 : i;
+                            countX = frameCount <= i * (i - 1) ? i - 1 : i;
                             break;
                         }
                     }
@@ -903,7 +903,7 @@ namespace ImageTouch
             int count_x = 0, count_y = 0;
             // Start times are staggered so all frames finish within about 1 s: with 4 frames each
             // starts 250 ms after the one before.
-            var tim = 1000 / num;
+            var tim = 1000 / frameCount;
 
             foreach (var each in _vFrame)
             {
@@ -915,12 +915,12 @@ namespace ImageTouch
                 var len = each.Height < each.Width ? each.Width : each.Height;
                 // Scale factor fits the frame's longer side into the cell's shorter side: a 1000
                 // px image in a 400x300 cell gets 0.3.
-                var place_h = height < width ? height / len : width / len;
+                var scale = height < width ? height / len : width / len;
 
                 var miniature = new FrameAnimate(700, place * tim);
                 miniature.Position(new Point(each.X ?? 0, each.Y ?? 0), new Point(margX, margY));
                 miniature.Angle(each.Angle ?? 0, 0);
-                miniature.Scale(new Size(each.ScaleX ?? 1, each.ScaleY ?? 1), new Size(place_h, place_h));
+                miniature.Scale(new Size(each.ScaleX ?? 1, each.ScaleY ?? 1), new Size(scale, scale));
                 each.AnimateToPosition(miniature);
 
                 count_y++;
@@ -962,7 +962,7 @@ namespace ImageTouch
             var media = _vFrame.Find(f => f == elm);
             if (media != null)
             {
-                // RemoveFrame is called before the list removal; the next line then activates the
+                // RemoveFrame is called before the list removal; the loop below then activates the
                 // first remaining frame, if there is one.
                 RemoveFrame(media);
                 _vFrame.Remove(media);
@@ -972,7 +972,7 @@ namespace ImageTouch
                     thumbList.Active(null);
                 }
             }
-            foreach (var media2 in _vFrame) { media2.ActiveFrame(); break; }
+            foreach (var first in _vFrame) { first.ActiveFrame(); break; }
             closeMedia.IsEnabled = sortMedia.IsEnabled = saveFrame.IsEnabled = (0 < _vFrame.Count);
         }
 
@@ -1040,23 +1040,23 @@ namespace ImageTouch
         /// </summary>
         private void SaverDeterrent(bool on)
         {
-            bool flag = false;
+            bool videoPlaying = false;
             foreach (var media in _vFrame)
             {
                 if (media.isVideo && media.isPlaying)
                 {
-                    flag = true; break;
+                    videoPlaying = true; break;
                 }
             }
 
             // Suppression is switched on once when any video is playing and off once when none is;
             // isSupresses stops repeated calls to Saver.
-            if (flag && on && isSupresses == false)
+            if (videoPlaying && on && isSupresses == false)
             {
                 Suppresses.Saver(true, true);
                 isSupresses = true;
             }
-            if (!flag && !on && isSupresses == true)
+            if (!videoPlaying && !on && isSupresses == true)
             {
                 Suppresses.Saver(false, true);
                 isSupresses = false;
@@ -1154,7 +1154,7 @@ namespace ImageTouch
                 closeMedia.IsEnabled = sortMedia.IsEnabled = saveFrame.IsEnabled = (0 < _vFrame.Count);
                 if (!elm.UseControl) return;    //もどる卍
 
-                var flag = false;
+                var paused = false;
                 // With no frame file loaded, the start position comes first from an external start
                 // time inside the clip, and otherwise from the stored resume point.
                 if (_vSdata.Count == 0)
@@ -1211,7 +1211,7 @@ namespace ImageTouch
                         elm.Position = data.position;   //MediaElementの場合、ここに到達する
                         if (data.pause)
                         {       // 一時停止状態にするため
-                            flag = true;
+                            paused = true;
                             elm.Pause();
                         }
                     }
@@ -1222,7 +1222,7 @@ namespace ImageTouch
                 isHoldUpdate = false;
                 // Pause is shown only for frame-file entries saved as paused; everything else is
                 // shown as playing.
-                changePlayButton(true, flag);
+                changePlayButton(true, paused);
                 SaverDeterrent(true);
             }
             else if (MediaEventArgs.EndState.Destroy == e.State)
@@ -1953,19 +1953,19 @@ namespace ImageTouch
             }
             else
             {
-                var flag = false;
+                var resume = false;
                 // A playing video is paused during the seek and resumed afterwards; a video that
                 // was already paused stays paused.
                 if (isPlaying && !isPaused)
                 {
                     _Active.Pause();
-                    flag = true;
+                    resume = true;
                 }
                 isHoldUpdate = true;    //スライダー更新の抑止
                 _Active.Position = time;
                 sliderPosition.Value = time.TotalMilliseconds;
                 isHoldUpdate = false;
-                if (flag) _Active.Play();
+                if (resume) _Active.Play();
             }
         }
     }
