@@ -496,7 +496,7 @@ namespace ImageTouch
             VerInfo.VectorUrl = url;
             VerInfo.Copyright = "Copyright 2011-2026.";
             VerInfo.IconImage = new BitmapImage(new Uri("pack://application:,,,/images/imageTouch.ico"));
-            new AboutDialog(VerInfo).Show3(hwnd, (Stream)null);
+            new AboutDialog(VerInfo).Show3(hwnd, null);
         }
     }
 }

@@ -502,23 +502,23 @@ namespace ImageTouch
         /// </summary>
         private void Restores_Click(object sender, RoutedEventArgs e)
         {
-            Win32API.SendMessage(Handle, WM_SYSCOMMAND, (nint)SC_RESTORE, (nint)0);
+            Win32API.SendMessage(Handle, WM_SYSCOMMAND, SC_RESTORE, 0);
         }
         private void Move_Click(object sender, RoutedEventArgs e)
         {
-            Win32API.SendMessage(Handle, WM_SYSCOMMAND, (nint)SC_MOVE, (nint)0);
+            Win32API.SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE, 0);
         }
         private void Size_Click(object sender, RoutedEventArgs e)
         {
-            Win32API.SendMessage(Handle, WM_SYSCOMMAND, (nint)SC_SIZE, (nint)0);
+            Win32API.SendMessage(Handle, WM_SYSCOMMAND, SC_SIZE, 0);
         }
         private void Minimum_Click(object sender, RoutedEventArgs e)
         {
-            Win32API.SendMessage(Handle, WM_SYSCOMMAND, (nint)SC_MINIMIZE, (nint)0);
+            Win32API.SendMessage(Handle, WM_SYSCOMMAND, SC_MINIMIZE, 0);
         }
         private void Maximum_Click(object sender, RoutedEventArgs e)
         {
-            Win32API.SendMessage(Handle, WM_SYSCOMMAND, (nint)SC_MAXIMIZE, (nint)0);
+            Win32API.SendMessage(Handle, WM_SYSCOMMAND, SC_MAXIMIZE, 0);
         }
         private async void Openfile_Click(object sender, RoutedEventArgs e)
         {
