@@ -137,11 +137,11 @@ namespace ImageTouch {
             }
         }
         // トランスフォーム
-        public double? X => _offset?.X ?? null;
-        public double? Y => _offset?.Y ?? null;
-        public double? Angle => _rotation?.Angle ?? null;
-        public double? ScaleX => _scale?.ScaleX ?? null;
-        public double? ScaleY => _scale?.ScaleY ?? null;
+        public double? X => _offset?.X;
+        public double? Y => _offset?.Y;
+        public double? Angle => _rotation?.Angle;
+        public double? ScaleX => _scale?.ScaleX;
+        public double? ScaleY => _scale?.ScaleY;
 
         // 
         public string Path => _fileName;
@@ -319,7 +319,7 @@ namespace ImageTouch {
             if (_media == null || _media.NaturalVideoWidth == 0)
                 return 1.0;
 
-            return (double)_media.NaturalVideoHeight / (double)_media.NaturalVideoWidth;
+            return (double)_media.NaturalVideoHeight / _media.NaturalVideoWidth;
         }
 
         public void Rotation(double angle) {
@@ -372,8 +372,8 @@ namespace ImageTouch {
 
             // 動画フレーム補おｎ
             if( 0 < mediaElement.NaturalVideoHeight && 0 < mediaElement.NaturalVideoWidth) {
-                double frame = (double)mediaElement.NaturalVideoHeight / (double)mediaElement.NaturalVideoWidth;
-                Height = Width * frame;
+                double ratio = (double)mediaElement.NaturalVideoHeight / mediaElement.NaturalVideoWidth;
+                Height = Width * ratio;
                 _rotation.CenterX = _scale.CenterX = Width / 2.0;
                 _rotation.CenterY = _scale.CenterY = Height / 2.0;
             }
@@ -621,17 +621,17 @@ namespace ImageTouch {
                 return;
 
 
-            var ease = new FrameAnimate(animationDuration, delay);
-            ease.ease.EasingMode = open? EasingMode.EaseIn : EasingMode.EaseOut;
+            var anime = new FrameAnimate(animationDuration, delay);
+            anime.ease.EasingMode = open? EasingMode.EaseIn : EasingMode.EaseOut;
 
-            ease.Position(new Point(open ? 0.0 : _offset.X, open ? 0.0 : _offset.Y),
+            anime.Position(new Point(open ? 0.0 : _offset.X, open ? 0.0 : _offset.Y),
                           new Point(open ? _offset.X : 0.0, open ? _offset.Y : 0.0));
-            ease.Angle(open ? 10 : 360,
+            anime.Angle(open ? 10 : 360,
                        open ? 360 : 10);
-            ease.Scale(new Size(open ? 0.2 : _scale.ScaleX, open ? 0.2 : _scale.ScaleY),
+            anime.Scale(new Size(open ? 0.2 : _scale.ScaleX, open ? 0.2 : _scale.ScaleY),
                        new Size(open ? _scale.ScaleX : 0.2, open ? _scale.ScaleY : 0.2));
 
-            AnimateToPosition(ease);
+            AnimateToPosition(anime);
 
             //枠を消す時は枠の大きさを変える
             if (!open) {
@@ -640,9 +640,9 @@ namespace ImageTouch {
                 var opacityAnimation = new DoubleAnimation {
                     From = 1.0,
                     To = 0.0,
-                    Duration = ease.duration,
-                    BeginTime = ease.beginTime,
-                    EasingFunction = ease.ease
+                    Duration = anime.duration,
+                    BeginTime = anime.beginTime,
+                    EasingFunction = anime.ease
                 };
                 Storyboard.SetTarget(opacityAnimation, this);
                 Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath("Opacity"));
