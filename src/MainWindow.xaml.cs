@@ -908,9 +908,9 @@ namespace ImageTouch
             foreach (var each in _vFrame)
             {
                 var margX = width / 2 + width * count_y - 100;
-                // Frames whose FrameRate is above 1.1 are raised 70 px more, which leaves room for
-                // their taller layout.
-                var margY = height / 2 + height * count_x - (each.FrameRate() < 1.1 ? 70 : 140) + 80;
+                // Frames whose FrameRatio (height over width) is above 1.1 are raised 70 px more,
+                // which leaves room for their taller layout.
+                var margY = height / 2 + height * count_x - (each.FrameRatio() < 1.1 ? 70 : 140) + 80;
                 //表示サイズ: 上下の場合縦長に小さく、左右の場合横長に小さく
                 var len = each.Height < each.Width ? each.Width : each.Height;
                 // Scale factor fits the frame's longer side into the cell's shorter side: a 1000

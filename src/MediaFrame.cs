@@ -315,7 +315,7 @@ namespace ImageTouch {
 
         // 画像の場合は高さ 1.0
 
-        public double FrameRate() {
+        public double FrameRatio() {
             if (_media == null || _media.NaturalVideoWidth == 0)
                 return 1.0;
 
