@@ -13,7 +13,7 @@ namespace ImageTouch.Properties
 
 		public static Settings Default => defaultInstance;
 
-		#region 設定项目
+		#region 設定項目
 		/// <summary>登録されているリストの数</summary>
 		private const int MRUCount = 20;
 
@@ -45,11 +45,11 @@ namespace ImageTouch.Properties
 		public Color BackColor { get; set; } = Colors.AliceBlue;
 
         /// <summary>コントロールの表示</summary>
-        private bool _control = true;
+        private bool _expVideo = true;
         public bool ExpVideo
         {
-            get => _control;
-            set => SetProperty(ref _control, value);
+            get => _expVideo;
+            set => SetProperty(ref _expVideo, value);
         }
 
 		/// <summary>目盛の表示</summary>
