@@ -3,27 +3,27 @@ using System;
 namespace ImageTouch;
 
 /// <summary>
-/// 支持된 媒體 포맷
+/// 지원되는 미디어 포맷
 /// </summary>
 class MediaExtensions
 {
     /// <summary>
-    /// 支持된 동영상 포맷
+    /// 지원되는 동영상 포맷
     /// </summary>
     public static readonly string[] Video = [".mp4", ".wmv", ".avi", ".flv"];
 
     /// <summary>
-    /// 支持된 사진 포맷
+    /// 지원되는 사진 포맷
     /// </summary>
     public static readonly string[] Image = [".jpg", ".jpeg", ".bmp", ".png", ".gif"];
 
     /// <summary>
-    /// 支持된 음악 포맷
+    /// 지원되는 음악 포맷
     /// </summary>
     public static readonly string[] Music = [".mp3", ".wma", ".wav"];
 
     /// <summary>
-    /// 支持된 프레임 포맷
+    /// 지원되는 프레임 포맷
     /// </summary>
     public static readonly string[] Frame = [".frame"];
 
