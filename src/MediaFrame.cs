@@ -438,8 +438,7 @@ namespace ImageTouch {
 
             // Manipulation deltas are measured in the parent, so translation matches canvas
             // coordinates.
-            var frame = VisualParent as UIElement;
-            e.ManipulationContainer = frame;
+            e.ManipulationContainer = VisualParent as UIElement;
 
             //フォーカスを取る
             ActiveFrame();
