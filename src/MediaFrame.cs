@@ -624,11 +624,11 @@ namespace ImageTouch {
             anime.ease.EasingMode = open? EasingMode.EaseIn : EasingMode.EaseOut;
 
             anime.Position(new Point(open ? 0.0 : _offset.X, open ? 0.0 : _offset.Y),
-                          new Point(open ? _offset.X : 0.0, open ? _offset.Y : 0.0));
+                           new Point(open ? _offset.X : 0.0, open ? _offset.Y : 0.0));
             anime.Angle(open ? 10 : 360,
-                       open ? 360 : 10);
+                        open ? 360 : 10);
             anime.Scale(new Size(open ? 0.2 : _scale.ScaleX, open ? 0.2 : _scale.ScaleY),
-                       new Size(open ? _scale.ScaleX : 0.2, open ? _scale.ScaleY : 0.2));
+                        new Size(open ? _scale.ScaleX : 0.2, open ? _scale.ScaleY : 0.2));
 
             AnimateToPosition(anime);
 
